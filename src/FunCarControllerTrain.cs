@@ -147,7 +147,7 @@ public class FunCarControllerTrain : MonoBehaviour {
     void Awake() {
 
         // Requires a main camera carrying RLCameraTrain; Camera.main returning null throws here.
-        Camera.main.GetComponent<RLCameraTrain>().target = this.gameObject.transform;
+        SetCameraTarget();
 
         // Depends on the canvas hierarchy order: child index 5 must be the boost fill Image.
         boostBack = GameObject.Find("CarControlsCanvas").transform.GetChild(5).GetComponent<Image>();
@@ -289,6 +289,19 @@ public class FunCarControllerTrain : MonoBehaviour {
 
     }
 
+    // The scene hooks: training answers them from its own scene, FunCarController from the match.
+    protected virtual void SetCameraTarget() {
+        Camera.main.GetComponent<RLCameraTrain>().target = this.gameObject.transform;
+    }
+
+    protected virtual bool Paused {
+        get { return TrainingManager.Instance.gamePause; }
+    }
+
+    protected virtual GameObject TargetBall {
+        get { return TargetBall; }
+    }
+
     /// <summary>
     /// Picks a wheel diameter from mesh bounds: if two axes match, that shared size is the round
     /// face; otherwise it falls back to the largest axis.
@@ -368,7 +381,7 @@ public class FunCarControllerTrain : MonoBehaviour {
 
         // While paused, torque is cleared and boost effects stop; returning early skips all input
         // so no force builds up.
-        if(TrainingManager.Instance.gamePause) {
+        if(Paused) {
             cf.relativeTorque = Vector3.zero;
             if(partical) {
                 partical = false;
@@ -393,8 +406,8 @@ public class FunCarControllerTrain : MonoBehaviour {
             // only when the facing dot product exceeds 0.95, about 18 degrees off.
             if (airTime > 0)
             {
-                Quaternion targetRotation = Quaternion.LookRotation(TrainingManager.Instance.Ball.transform.position - this.transform.position);
-                Vector3 dirToBall = (TrainingManager.Instance.Ball.transform.position - this.transform.position);
+                Quaternion targetRotation = Quaternion.LookRotation(TargetBall.transform.position - this.transform.position);
+                Vector3 dirToBall = (TargetBall.transform.position - this.transform.position);
                 dirToBall.Normalize();
 
 
@@ -402,7 +415,7 @@ public class FunCarControllerTrain : MonoBehaviour {
                 this.transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, 180 * Time.deltaTime);
                 if (dir > 0.95f)
                 {
-                    rbody.AddForce(Vector3.Normalize(this.transform.position - TrainingManager.Instance.Ball.transform.position) * -80, ForceMode.Impulse);
+                    rbody.AddForce(Vector3.Normalize(this.transform.position - TargetBall.transform.position) * -80, ForceMode.Impulse);
                     // Counters gravity while aligned so the car homes in on the ball rather than
                     // dropping.
                     rbody.AddForce(Physics.gravity * rbody.mass * -1);
@@ -553,7 +566,7 @@ public class FunCarControllerTrain : MonoBehaviour {
                     if (transform.position.y > 20)
                     {
                         rbody.velocity = new Vector3(rbody.velocity.x, rbody.velocity.y, rbody.velocity.z) + transform.up * 40;
-                        rbody.AddForce(Vector3.Normalize(this.transform.position - GameManager.Instance.Ball.transform.position) * -80, ForceMode.Acceleration);
+                        rbody.AddForce(Vector3.Normalize(this.transform.position - TargetBall.transform.position) * -80, ForceMode.Acceleration);
                         rbody.AddForce(Physics.gravity * rbody.mass * -1);
                     }
 

@@ -37,7 +37,7 @@ static class Play
     }
 
     /// <summary>The match until the ball is released after GO.</summary>
-    public static void Kickoff(params string[] others) { Match(others); Run("wait 5"); }
+    public static void Kickoff(params string[] others) { Match(others); Run(others.Length > 0 ? "wait 8" : "wait 5"); }
 
     public static void Place(GameObject go, float x, float y, float z)
     {

@@ -59,17 +59,20 @@ public static class Host
         Engine.objects.Where(g => g && g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault()
         ?? throw new ArgumentException("no object " + name);
 
+    /// <summary>Calls the method with the words as its arguments, or with all of them as its one text argument.</summary>
     static void Click(GameObject go, string method, string arg)
     {
+        string[] words = arg == null ? new string[0] : arg.Split(' ');
         foreach (object target in go.GetComponents<Component>().Cast<object>().Append(go))
-        {
-            var mi = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
-                .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
-            if (mi == null) continue;
-            object result = mi.Invoke(mi.IsStatic ? null : target, arg == null ? new object[0] : new[] { Value(arg, mi.GetParameters()[0].ParameterType) });
-            if (result != null) Console.WriteLine(method + " -> " + result);
-            return;
-        }
+            foreach (var mi in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).Where(m => m.Name == method))
+            {
+                var ps = mi.GetParameters();
+                string[] given = ps.Length == 1 && arg != null ? new[] { arg } : words;
+                if (ps.Length < given.Length || ps.Skip(given.Length).Any(p => !p.HasDefaultValue)) continue;
+                object result = mi.Invoke(mi.IsStatic ? null : target, ps.Select((p, i) => i < given.Length ? Value(given[i], p.ParameterType) : p.DefaultValue).ToArray());
+                if (result != null) Console.WriteLine(method + " -> " + result);
+                return;
+            }
         throw new ArgumentException(go.name + " has no method " + method);
     }
 

@@ -92,6 +92,18 @@ public class MatchTests
     }
 
     [Fact]
+    public void TheNetFlashesWhenTheBallHitsItThenFades()
+    {
+        Kickoff();
+        var net = Get<MeshRenderer>("NetPurple").material;
+        Place(Ball, 0, 13, -62);
+        Run("wait 0.5");
+        Assert.InRange(net.color.a, 0.9f, 1);
+        Run("wait 2");
+        Assert.InRange(net.color.a, 0.45f, 0.51f);
+    }
+
+    [Fact]
     public void AnOwnGoalScoresForTheOtherTeamAndCreditsNobody()
     {
         Kickoff();

@@ -299,7 +299,7 @@ public class FunCarControllerTrain : MonoBehaviour {
     }
 
     protected virtual GameObject TargetBall {
-        get { return TargetBall; }
+        get { return TrainingManager.Instance.Ball; }
     }
 
     /// <summary>

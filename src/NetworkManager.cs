@@ -104,7 +104,7 @@ public class NetworkManager : Photon.MonoBehaviour
         PunTeams.Team team = orange <= purple ? PunTeams.Team.red : PunTeams.Team.blue;
         PhotonNetwork.player.SetTeam(team);
         Hashtable playerProperties = new Hashtable();
-        playerProperties.Add("spawn", (team == PunTeams.Team.red ? orange : purple) % 3);
+        playerProperties.Add("spawn", team == PunTeams.Team.red ? orange : purple);
         PhotonNetwork.player.SetCustomProperties(playerProperties);
     }
 

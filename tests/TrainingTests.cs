@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -76,6 +77,24 @@ public class TrainingTests
         Assert.True(Press() > 15);
         Run("axis Fire2 0", "wait 0.3");
         Assert.True(Press() < 0);
+    }
+
+    [Fact]
+    public void BoostInTheAirTurnsTheCarToTheBallAndAHighJumpPullsTowardIt()
+    {
+        Training();
+        Place(Find("Player"), 20, 10, -25);
+        Run("axis Fire1 1", "wait 0.5");
+        Vector3 toBall = (Find("Ball").transform.position - Find("Player").transform.position).normalized;
+        Assert.True(Vector3.Dot(Find("Player").transform.forward, toBall) > 0.95f);
+        Training();
+        Run("axis Fire2 1", "wait 0.04", "axis Fire2 0");
+        Place(Find("Player"), 0, 30, -25);
+        Run("wait 0.6");
+        float before = Body.velocity.y;
+        Run("axis Fire2 1", "wait 0.02");
+        Assert.True(Body.velocity.y - before > 35 && Body.velocity.z > 1);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Untagged").Where(g => g.name == "_GameManager"));
     }
 
     [Fact]

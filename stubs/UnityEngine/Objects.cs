@@ -63,7 +63,7 @@ namespace UnityEngine
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => Tree(this).Where(g => g.activeInHierarchy || g.isAsset).SelectMany(g => g.GetComponents<T>()).ToArray();
+        public T[] GetComponentsInChildren<T>() => Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
         internal static IEnumerable<GameObject> Tree(GameObject g) => new[] { g }.Concat(g.transform.children.SelectMany(c => Tree(c.gameObject)));
 
         public void SendMessage(string method, object value) { foreach (var c in GetComponents<MonoBehaviour>()) Engine.Send(c, method, value); }
@@ -82,7 +82,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public void SendMessage(string method, object value) => gameObject.SendMessage(method, value);
     }
 
     public class Behaviour : Component

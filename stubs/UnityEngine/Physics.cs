@@ -223,7 +223,7 @@ namespace UnityEngine
                         continue;
                     }
                     GameObject ga = ra ? ra.gameObject : a.gameObject, gb = rb ? rb.gameObject : b.gameObject;
-                    if (dynA && dynB && ra.sleeping != rb.sleeping) { ra.sleeping = rb.sleeping = false; }
+                    if (dynA && dynB) ra.sleeping = rb.sleeping = false;
                     Resolve(dynA && ra.Moves ? ra : null, dynB && rb.Moves ? rb : null, n, depth, a, b);
                     var key = ga.GetHashCode() < gb.GetHashCode() ? ((Object)ga, (Object)gb) : (gb, ga);
                     if (!now.Add(key)) continue;

@@ -151,7 +151,7 @@ public static class PhotonNetwork
     public static int ServerTimestamp => Environment.TickCount;
     public static int GetPing() => latency;
     public static RoomInfo[] GetRoomList() => Rooms.ToArray();
-    internal static PhotonPlayer Find(int id) => playerList.Concat(new[] { player }).FirstOrDefault(p => p.ID == id);
+    internal static PhotonPlayer Find(int id) => playerList.FirstOrDefault(p => p.ID == id);
 
     public static bool ConnectToRegion(CloudRegionCode code, string gameVersion)
     {

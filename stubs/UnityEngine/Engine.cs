@@ -112,7 +112,7 @@ namespace UnityEngine
             foreach (var m in Scripts().ToArray())
             {
                 if (!m.started && !m.pendingDestroy) { m.started = true; Send(m, "Start"); }
-                if (method != "OnGUI" || m.started) Send(m, method);
+                Send(m, method);
             }
         }
 

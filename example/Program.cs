@@ -40,9 +40,11 @@ public static class Host
             case "click": Click(Named(rest[1]), rest[2], rest.Length > 3 ? string.Join(" ", rest.Skip(3)) : null); break;
             case "set": SetField(Named(rest[1]), rest[2], string.Join(" ", rest.Skip(3))); break;
             case "join":
-                var p = PhotonNetwork.Join(Arg(1), Arg(2) == "red" ? PunTeams.Team.red : PunTeams.Team.blue);
+                var rules = new ExitGames.Client.Photon.Hashtable { { "matchTime", NetworkManager.Instance.matchTime }, { "orange_score", 0 }, { "purple_score", 0 } };
+                var p = PhotonNetwork.Join(Arg(1), Arg(2) == "red" ? PunTeams.Team.red : PunTeams.Team.blue, rules);
                 if (PhotonNetwork.playerList.Contains(p) && UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 1) Scenes.SpawnRemoteCar(p);
                 break;
+            case "start": PhotonNetwork.LoadLevel(Arg(1), 1); break;
             case "leave": PhotonNetwork.Leave(Arg(1)); break;
             case "ping": PhotonNetwork.latency = int.Parse(Arg(1)); break;
             case "platform": Application.platform = Enum.Parse<RuntimePlatform>(Arg(1)); break;

@@ -39,6 +39,8 @@ public class NetworkManager : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.connected)
         {
+            //clients load the levels that the master client loads.
+            PhotonNetwork.automaticallySyncScene = true;
             ConnectPhoton(region);
         }
     }

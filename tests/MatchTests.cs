@@ -212,7 +212,7 @@ public class MatchTests
     [Fact]
     public void AudioCameraAndQuitSettings()
     {
-        Kickoff();
+        Kickoff("Ana blue");
         Run("click _GameManager Audio");
         Assert.True(AudioListener.pause);
         Assert.Equal("SoundOffOrange", Get<Image>("SoundButton").sprite.name);

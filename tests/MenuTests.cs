@@ -43,12 +43,15 @@ public class MenuTests
     public void QuickPlayJoinsAnOpenRoomOnTheSmallerTeamAndOnlyTheMasterStarts()
     {
         Menu();
-        Run("join Ana red", "join Bob red", "join Cid blue", "click NetworkManager QuickPlay");
+        Run("set NetworkManager matchTime 5", "join Ana red", "join Bob red", "join Cid blue", "click NetworkManager QuickPlay");
         Assert.Equal(4, PhotonNetwork.room.playerCount);
         Assert.Equal(PunTeams.Team.blue, PhotonNetwork.player.GetTeam());
         Assert.Equal(1, PhotonNetwork.player.customProperties["spawn"]);
         Run("click NetworkManager StartMatch", "wait 0.1");
         Assert.True(Find("NetworkManager"));
+        Run("start Ana", "wait 1");
+        Assert.True(Find("Player").activeInHierarchy);
+        Assert.Equal("4", Text("Minutes"));
     }
 
     [Fact]

@@ -115,7 +115,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
 public static class PhotonNetwork
 {
-    public static bool offlineMode;
+    public static bool offlineMode, automaticallySyncScene;
     public static PhotonPlayer player = new PhotonPlayer(true, 1, "Guest");
     public static Room room;
     /// <summary>The latency the server answers (host: ping MS).</summary>
@@ -133,7 +133,7 @@ public static class PhotonNetwork
         };
         Engine.resetHooks += () =>
         {
-            regions.Clear(); region = -1; room = null; offlineMode = false; latency = 50; lastPlayerId = 1;
+            regions.Clear(); region = -1; room = null; offlineMode = automaticallySyncScene = false; latency = 50; lastPlayerId = 1;
             player = new PhotonPlayer(true, 1, "Guest");
         };
     }
@@ -221,6 +221,13 @@ public static class PhotonNetwork
 
     public static void LoadLevel(int levelNumber) => SceneManager.LoadScene(levelNumber);
 
+    /// <summary>Host: another player, master of the local room, loads a level; with the scene sync on, it loads here too.</summary>
+    public static void LoadLevel(string masterName, int levelNumber)
+    {
+        if (masterClient == null || masterClient.isLocal || masterClient.name != masterName) throw new ArgumentException(masterName + " is not the master client of this room");
+        if (automaticallySyncScene) SceneManager.LoadScene(levelNumber);
+    }
+
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group) => Spawn(prefabName, position, rotation, player.ID);
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
@@ -250,12 +257,12 @@ public static class PhotonNetwork
             UnityEngine.Object.Destroy(v.gameObject);
     }
 
-    /// <summary>Host: another player joins the local room (or, with none, opens one of their own in this region).</summary>
-    public static PhotonPlayer Join(string name, PunTeams.Team team)
+    /// <summary>Host: another player joins the local room (or, with none, opens one of their own in this region with these properties).</summary>
+    public static PhotonPlayer Join(string name, PunTeams.Team team, Hashtable roomProperties)
     {
         var p = new PhotonPlayer(false, ++lastPlayerId, name);
         Room r = room ?? Rooms.FirstOrDefault(x => x.playerCount < x.maxPlayers);
-        if (r == null) Rooms.Add(r = new Room { name = name + "'s Room " + (10 + lastPlayerId) });
+        if (r == null) { Rooms.Add(r = new Room { name = name + "'s Room " + (10 + lastPlayerId) }); r.SetCustomProperties(roomProperties); }
         p.SetCustomProperties(new Hashtable { { "team", (byte)team }, { "spawn", r.players.Count(x => x.GetTeam() == team) }, { "ping", latency } });
         Enter(r, p);
         return p;

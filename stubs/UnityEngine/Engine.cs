@@ -39,7 +39,14 @@ namespace UnityEngine
                 }
                 catch (Exception ex) { done = true; Debug.LogException(ex); }
             }
-            public bool Ready => frame < Engine.frame && (wait is WaitForSeconds ? Time.time >= until - 1e-4f : !(wait is WaitUntil u) || u.predicate());
+            public bool Ready
+            {
+                get
+                {
+                    try { return frame < Engine.frame && (wait is WaitForSeconds ? Time.time >= until - 1e-4f : !(wait is WaitUntil u) || u.predicate()); }
+                    catch (Exception ex) { done = true; Debug.LogException(ex); return false; }
+                }
+            }
         }
 
         /// <summary>Puts the engine back to a fresh process: no objects, prefs, time or network state.</summary>

@@ -40,8 +40,7 @@ public static class Host
             case "click": Click(Named(rest[1]), rest[2], rest.Length > 3 ? string.Join(" ", rest.Skip(3)) : null); break;
             case "set": SetField(Named(rest[1]), rest[2], string.Join(" ", rest.Skip(3))); break;
             case "join":
-                var rules = new ExitGames.Client.Photon.Hashtable { { "matchTime", NetworkManager.Instance.matchTime }, { "orange_score", 0 }, { "purple_score", 0 } };
-                var p = PhotonNetwork.Join(Arg(1), Arg(2) == "red" ? PunTeams.Team.red : PunTeams.Team.blue, rules);
+                var p = PhotonNetwork.Join(Arg(1), Arg(2) == "red" ? PunTeams.Team.red : PunTeams.Team.blue, NetworkManager.Instance.RoomProperties());
                 if (PhotonNetwork.playerList.Contains(p) && UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 1) Scenes.SpawnRemoteCar(p);
                 break;
             case "start": PhotonNetwork.LoadLevel(Arg(1), 1); break;

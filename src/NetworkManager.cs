@@ -77,11 +77,17 @@ public class NetworkManager : Photon.MonoBehaviour
 
     void OnCreatedRoom()
     {
+        PhotonNetwork.room.SetCustomProperties(RoomProperties());
+    }
+
+    //the rules of the rooms this game opens: match length and both scores.
+    public Hashtable RoomProperties()
+    {
         Hashtable roomProperties = new Hashtable();
         roomProperties.Add("matchTime", matchTime);
         roomProperties.Add("orange_score", 0);
         roomProperties.Add("purple_score", 0);
-        PhotonNetwork.room.SetCustomProperties(roomProperties);
+        return roomProperties;
     }
 
     void OnJoinedRoom()

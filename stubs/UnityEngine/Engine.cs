@@ -28,10 +28,12 @@ namespace UnityEngine
         {
             public MonoBehaviour owner; public IEnumerator e; public bool done;
             object wait; float until; int frame;
-            public void Advance()
+            /// <summary>Runs to the next yield (when waiting, only once the wait is over); an exception, in the wait too, ends the routine.</summary>
+            public void Advance(bool waiting = false)
             {
                 try
                 {
+                    if (waiting && !Ready) return;
                     if (!e.MoveNext()) { done = true; return; }
                     wait = e.Current;
                     frame = Engine.frame;
@@ -39,14 +41,7 @@ namespace UnityEngine
                 }
                 catch (Exception ex) { done = true; Debug.LogException(ex); }
             }
-            public bool Ready
-            {
-                get
-                {
-                    try { return frame < Engine.frame && (wait is WaitForSeconds ? Time.time >= until - 1e-4f : !(wait is WaitUntil u) || u.predicate()); }
-                    catch (Exception ex) { done = true; Debug.LogException(ex); return false; }
-                }
-            }
+            bool Ready => frame < Engine.frame && (wait is WaitForSeconds ? Time.time >= until - 1e-4f : !(wait is WaitUntil u) || u.predicate());
         }
 
         /// <summary>Puts the engine back to a fresh process: no objects, prefs, time or network state.</summary>
@@ -101,7 +96,7 @@ namespace UnityEngine
                 if (t.owner.destroyed) invokes.Remove(t); else Send(t.owner, t.method);
             }
             foreach (var r in routines.ToArray())
-                if (!r.done && !r.owner.destroyed && r.owner.gameObject.activeInHierarchy && r.Ready) r.Advance();
+                if (!r.done && !r.owner.destroyed && r.owner.gameObject.activeInHierarchy) r.Advance(true);
             routines.RemoveAll(r => r.done || r.owner.destroyed);
             foreach (var d in doomed.Where(d => d.at <= Time.time + 1e-4f && d.at > 0).ToArray()) { doomed.Remove(d); Destroy(d.o, 0); }
             Phase("LateUpdate");

@@ -129,7 +129,7 @@ public class AndroidHelper : MonoBehaviour
                 string sb_string = string.Empty;
                 foreach (var i2 in computedHashResult)
                 {
-                    sb_string += i2.ToString("X") + string.Empty;
+                    sb_string += i2.ToString("X2") + string.Empty;
                 }
 
                 apkSignature = sb_string;

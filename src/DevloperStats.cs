@@ -121,7 +121,7 @@ public class DevloperStats : MonoBehaviour
 
             MONEY = GOALS* 500;
         }
-        else
+        else if (LEVEL >= 1)
         {
             int[] glist = { 10, 20, 40, 80, 120, 180, 220, 280, 340, 420, 500, 580, 680, 780, 880, 1000, 1120 };
             GOALS = glist[LEVEL - 1];

@@ -27,9 +27,9 @@ public class GameChat : Photon.MonoBehaviour
 
     public void Send()
     {
+        if_chat.text = if_chat.text.Replace("<", string.Empty);
         if (if_chat.text != string.Empty)
         {
-            if_chat.text = if_chat.text.Replace("<", string.Empty);
  
             if (PhotonNetwork.player.GetTeam() == PunTeams.Team.blue)
             {

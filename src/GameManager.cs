@@ -331,9 +331,9 @@ public class GameManager : Photon.MonoBehaviour
     IEnumerator GameStablizer()
     {
         yield return new WaitForSeconds(3);
-        StopCoroutine(Unitystart());
+        StopCoroutine(S_START);
         gameStart = GameStarting();
-        StartCoroutine(S_START);
+        StartCoroutine(gameStart);
     }
 
     private int balllostcount;
@@ -598,7 +598,7 @@ public class GameManager : Photon.MonoBehaviour
                 prpleTeamExist = true;
             }
         }
-        if (!orngTeamExist || !prpleTeamExist)
+        if ((!orngTeamExist || !prpleTeamExist) && !gameOver)
         {
             gameOver = true;
             TimeOver();
@@ -881,14 +881,14 @@ public class GameManager : Photon.MonoBehaviour
             if (buffered_Players[i].orange)
             {
                 hash_orangeCounter++;
-                go = Instantiate(matchOverScorePrefab, new Vector3(matchOverScorePrefab.transform.position.x, -25 - (hash_orangeCounter * 50), matchOverScorePrefab.transform.position.x), Quaternion.identity);
+                go = Instantiate(matchOverScorePrefab, new Vector3(matchOverScorePrefab.transform.position.x, -25 - (hash_orangeCounter * 50), matchOverScorePrefab.transform.position.z), Quaternion.identity);
                 go.transform.SetParent(orangeScoreInfoHolder, false);
                 go.name = buffered_Players[i].name;
             }
             else
             {
                 hash_purpleCounter++;
-                go = Instantiate(matchOverScorePrefab, new Vector3(matchOverScorePrefab.transform.position.x, -25 - (hash_purpleCounter * 50), matchOverScorePrefab.transform.position.x), Quaternion.identity);
+                go = Instantiate(matchOverScorePrefab, new Vector3(matchOverScorePrefab.transform.position.x, -25 - (hash_purpleCounter * 50), matchOverScorePrefab.transform.position.z), Quaternion.identity);
                 go.transform.SetParent(purpleScoreInfoHolder, false);
                 go.name = buffered_Players[i].name;
             }
@@ -1007,7 +1007,7 @@ public class GameManager : Photon.MonoBehaviour
         {
             string gameData = PlayerPrefs.GetString("GameData", AvoEx.AesEncryptor.Encrypt("Nobbie,0,0,0,0,0,0,0,0"));
             gameData = AvoEx.AesEncryptor.Decrypt(gameData);
-            WWW www = new WWW("http://game-service.example/rocketleague/webservice/insertuserdata.php?uid=" + PlayerPrefs.GetInt("ID", 0) + "&datastr=" + gameData);
+            WWW www = new WWW("https://game-service.example/rocketleague/webservice/insertuserdata.php?uid=" + PlayerPrefs.GetInt("ID", 0) + "&datastr=" + Uri.EscapeDataString(gameData));
             yield return www;
         }
     }

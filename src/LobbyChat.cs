@@ -19,9 +19,9 @@ public class LobbyChat : Photon.MonoBehaviour
             txt_chatHistory.text = string.Empty;
             return;
         }
+        if_chat.text = if_chat.text.Replace("<", string.Empty);
         if (if_chat.text != string.Empty)
         {
-            if_chat.text = if_chat.text.Replace("<", string.Empty);
             if(PhotonNetwork.player.GetTeam()== PunTeams.Team.blue)
             {
                 s = "<color=#ff33ff>" + PhotonNetwork.player.name + " : </color>" + if_chat.text;

@@ -42,10 +42,11 @@ public class Ping : Photon.MonoBehaviour
 				{
 					List<PhotonPlayer>players = new List<PhotonPlayer>();
 					players = new List<PhotonPlayer>(PhotonNetwork.playerList);
+					// A player who has just joined and not yet published a "ping" property is left
+					// out of the average until it does.
+					players.RemoveAll(b => b.customProperties["ping"] == null);
 					foreach(PhotonPlayer b in players)
 					{
-						// Every player must have a "ping" property, or int.Parse of an empty
-						// string throws.
 						roomPing += int.Parse(b.customProperties["ping"]+string.Empty);
 					}
 					// Integer average, e.g. pings 80, 120 and 95 give 295 / 3 = 98.

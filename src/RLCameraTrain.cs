@@ -43,11 +43,11 @@ public class RLCameraTrain : MonoBehaviour
                 }
 
 
-                transform.LookAt(lookatTargetLastPosition);
                 // Flat direction from ball to car; the camera sits that far behind the car, on the
                 // far side from the ball.
                 diff = new Vector3(target.position.x, 0, target.position.z) - new Vector3(lookatTargetLastPosition.x, 0, lookatTargetLastPosition.z);
                 transform.position = target.transform.position + ballCamOffset + diff.normalized * ballCamDistance;
+                transform.LookAt(lookatTargetLastPosition);
             }
             else
             {

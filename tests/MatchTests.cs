@@ -144,7 +144,7 @@ public class MatchTests
     public void TheTimerEndsTheMatchWithTheBoardEarningsSaveAdAndMenu()
     {
         Fresh();
-        Run("prefs ID 7", "scene menu", "wait 0.1", "set NetworkManager matchTime 1", "click NetworkManager QuickPlay", "click NetworkManager StartMatch", "wait 5");
+        Run("prefs ID 7", "prefs GameData " + AesEncryptor.Encrypt("Ann&Co,0,0,0,0,0,0,0,0"), "scene menu", "wait 0.1", "set NetworkManager matchTime 1", "click NetworkManager QuickPlay", "click NetworkManager StartMatch", "wait 5");
         Place(Ball, 0, 4, -60);
         Run("wait 50");
         Assert.Equal("0:05", Text("Minutes") + ":" + Text("Seconds"));
@@ -153,8 +153,8 @@ public class MatchTests
         Assert.Equal("orangeWin", Get<Image>("MatchOverBoard").sprite.name);
         Assert.Equal(new[] { "Goal (1 x $500)", "$500", "$1000", "$500", "$300", "$2300", "$2300" },
             Enumerable.Range(0, 7).Select(i => Text("Earn" + i)));
-        Assert.Equal(new[] { "Nobbie", "0", "0", "2300", "1", "1", "1", "1", "0" }, SavedData);
-        Assert.True(Logged("insertuserdata.php?uid=7&datastr=Nobbie,0,0,2300,1,1,1,1,0"));
+        Assert.Equal(new[] { "Ann&Co", "0", "0", "2300", "1", "1", "1", "1", "0" }, SavedData);
+        Assert.True(Logged("https://game-service.example/rocketleague/webservice/insertuserdata.php?uid=7&datastr=Ann%26Co%2C0%2C0%2C2300%2C1%2C1%2C1%2C1%2C0"));
         Run("wait 10");
         Assert.True(Logged("Ads: interstitial shown"));
         Run("wait 4");
@@ -177,6 +177,9 @@ public class MatchTests
         Assert.True(Find("MatchOverBoard").activeInHierarchy);
         Assert.Equal("Crossed", Find("PurpleHolder").transform.GetChild(0).GetChild(1).GetComponent<Text>().font.name);
         Assert.Contains("Ana Left The Game", Text("GameChatHistory"));
+        string earned = Text("Earn6");
+        Run("leave Bob", "wait 0.1");
+        Assert.Equal(earned, Text("Earn6"));
     }
 
     [Fact]
@@ -222,6 +225,7 @@ public class MatchTests
         Run("click _GameManager Quit", "wait 0.1");
         Assert.False(PhotonNetwork.inRoom);
         Assert.True(Find("NetworkManager") && Logged("Ads: interstitial shown"));
+        Assert.False(Logged("EXCEPTION"));
     }
 
     [Theory]

@@ -77,6 +77,14 @@ public class MenuTests
         Run("ping 90", "click NetworkManager QuickPlay", "ping 120", "join Ana blue", "ping 90", "wait 1");
         Assert.Equal(90, PhotonNetwork.player.customProperties["ping"]);
         Assert.Equal(105, PhotonNetwork.room.customProperties["ping"]);
+        Run("join Bob red", "ping 60");
+        var bob = PhotonNetwork.playerList.First(p => p.name == "Bob");
+        bob.customProperties.Remove("ping");
+        Run("wait 1");
+        Assert.Equal(90, PhotonNetwork.room.customProperties["ping"]);
+        bob.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "ping", 30 } });
+        Run("wait 1");
+        Assert.Equal(70, PhotonNetwork.room.customProperties["ping"]);
     }
 
     [Fact]
@@ -189,8 +197,8 @@ public class MenuTests
         Run("platform Android");
         Assert.Equal("Car Football", AndroidHelper.GetCurrentApplicationLabel());
         Assert.Equal("com.example.carfootball", AndroidHelper.GetCurrentPackageName());
-        string md5 = string.Concat(System.Security.Cryptography.MD5.HashData(AndroidDevice.signature).Select(b => b.ToString("X")));
-        Assert.Equal(md5, AndroidHelper.GetCurrentApplicationSignature());
+        AndroidDevice.signature = System.Text.Encoding.ASCII.GetBytes("debug key");
+        Assert.Equal("68B3BDD6E1EF9583FC152D000A470352", AndroidHelper.GetCurrentApplicationSignature());
         Assert.Equal("com.example.carfootball", AndroidHelper.GetPackageInfo("com.example.carfootball").Get<string>("packageName"));
         Assert.Null(AndroidHelper.GetPackageInfo("com.other"));
         AndroidHelper.PerformanceLog("slow frame");

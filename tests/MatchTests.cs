@@ -8,7 +8,6 @@ using static Play;
 public class MatchTests
 {
     static GameObject Ball => GameManager.Instance.Ball;
-    static PhotonPlayer Other(string name) => PhotonNetwork.playerList.First(p => p.name == name);
     static string[] SavedData => AesEncryptor.Decrypt(PlayerPrefs.GetString("GameData")).Split(',');
 
     [Fact]

@@ -78,7 +78,7 @@ public class MenuTests
         Assert.Equal(90, PhotonNetwork.player.customProperties["ping"]);
         Assert.Equal(105, PhotonNetwork.room.customProperties["ping"]);
         Run("join Bob red", "ping 60");
-        var bob = PhotonNetwork.playerList.First(p => p.name == "Bob");
+        var bob = Other("Bob");
         bob.customProperties.Remove("ping");
         Run("wait 1");
         Assert.Equal(90, PhotonNetwork.room.customProperties["ping"]);

@@ -19,6 +19,7 @@ static class Play
     public static GameObject Find(string name) => Host.Named(name);
     public static T Get<T>(string name) => Find(name).GetComponent<T>();
     public static string Text(string name) => Get<Text>(name).text;
+    public static PhotonPlayer Other(string name) => PhotonNetwork.playerList.First(p => p.name == name);
     public static bool Logged(string part) => Debug.lines.Any(l => l.Contains(part));
     public static T Field<T>(object target, string field)
     {
